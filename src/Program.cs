@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace BaytechControl
 {
@@ -6,7 +7,17 @@ namespace BaytechControl
     {
         static int Main( string[] args )
         {
-            var settings = Settings.Instance;
+            Settings settings;
+            try
+            {
+                settings = Settings.Instance;
+            }
+            catch( InvalidDataException e )
+            {
+                Console.Error.WriteLine( e.Message );
+                return 1;
+            }
+
             string command = args.Length > 0 ? args[ 0 ] : null;
 
             if( command == "add" && args.Length == 4 )

@@ -38,8 +38,10 @@ namespace BaytechControl
                 {
                     if( _instance == null )
                     {
-                        _instance = new Settings();
-                        _instance.Load();
+                        var settings = new Settings();
+                        if( !settings.Load() )
+                            throw new InvalidDataException( "Cannot read " + SavePath );
+                        _instance = settings;
                     }
                 }
 

@@ -70,13 +70,13 @@ namespace BaytechControl.Tests
         }
 
         [Fact]
-        public void SettingsFileThatIsNotXmlIsIgnoredAndRewritten()
+        public void SettingsFileThatIsNotXmlIsKeptAndRefused()
         {
-            File.WriteAllText( Path.Combine( _config, "BaytechControlHosts.cfg" ), "not xml" );
+            string file = Path.Combine( _config, "BaytechControlHosts.cfg" );
+            File.WriteAllText( file, "not xml" );
 
-            Assert.Equal( ( 0, "", "" ), Run( "list" ) );
-            Run( "add", "hostA", "admin", "a" );
-            Assert.Equal( "hostA admin a\n", Run( "show", "hostA" ).Out );
+            Assert.Equal( 1, Run( "add", "hostA", "admin", "a" ).Code );
+            Assert.Equal( "not xml", File.ReadAllText( file ) );
         }
 
         [Fact]
