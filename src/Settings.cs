@@ -93,7 +93,7 @@ namespace BaytechControl
 
         public Host GetLastHost()
         {
-            return _Hosts.FirstOrDefault( h => h.LastUsed == true );
+            return _Hosts.FirstOrDefault( h => h.LastUsed );
         }
 
         private void SetLastUsedHost( string IP )
